@@ -23,7 +23,7 @@ using Torritix.Services.SupportAssist.Logger;
 [assembly: ComVisible(false)]
 
 // The following GUID is for the ID of the typelib if this project is exposed to COM
-[assembly: Guid("point ")]
+[assembly: Guid("6f3c2a8e-4b1d-4e7a-9c5f-2d8b1e0a7c34")]
 
 // Version information for an assembly consists of the following four values:
 //

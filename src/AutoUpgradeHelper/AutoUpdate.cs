@@ -1,6 +1,6 @@
 using System;
 using Torritix.Services.SupportAssist.DomainModel.Generated;
-using Microsoft.Practices.Unity;
+using Unity;
 using Torritix.Services.SupportAssist.Logger;
 using Torritix.Services.SupportAssist.DomainModel;
 using Torritix.Services.SupportAssist.ApplicationSettings;

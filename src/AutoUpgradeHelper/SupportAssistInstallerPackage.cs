@@ -68,37 +68,37 @@ namespace Torritix.Services.SupportAssist.AutoUpgradeHelper
         /// <summary>
         /// Gets or sets the configuration reader writer dependency.
         /// </summary>
-        [Microsoft.Practices.Unity.Dependency]
+        [Unity.Dependency]
         public IConfigurationReaderWriter ConfigurationReaderWriter { get; set; }
 
         /// <summary>
         /// Gets or Sets the SupportAssistAgentHashDbFileReader dependency
         /// </summary>
-        [Microsoft.Practices.Unity.Dependency]
+        [Unity.Dependency]
         public ISupportAssistAgentHashDbFileReader SupportAssistAgentHashDbFileReader { get; set; }
 
         /// <summary>
         /// Gets or Sets the SupportAssistAgentCatalogFileReader dependency
         /// </summary>
-        [Microsoft.Practices.Unity.Dependency]
+        [Unity.Dependency]
         public ISupportAssistAgentCatalogFileReader SupportAssistAgentCatalogFileReader { get; set; }
 
         /// <summary>
         /// Gets or Sets the download manager dependency.
         /// </summary>
-        [Microsoft.Practices.Unity.Dependency]
+        [Unity.Dependency]
         public DownloadManager.IDownloadManager DownloadManager { get; set; }
 
         /// <summary>
         /// Gets or sets the auto update settings dependency.
         /// </summary>
-        [Microsoft.Practices.Unity.Dependency]
+        [Unity.Dependency]
         public IAutoUpdateSettings AutoUpdateSettings { get; set; }
 
         /// <summary>
         /// Gets or sets the common configuration reader.
         /// </summary>
-        [Microsoft.Practices.Unity.Dependency]
+        [Unity.Dependency]
         public DomainModel.ISupportAssistAgentCommonConfigurationReader CommonConfigurationReader { get; set; }
 
         #endregion Dependency Properties
