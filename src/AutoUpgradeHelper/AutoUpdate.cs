@@ -247,7 +247,7 @@ namespace Torritix.Services.SupportAssist.AutoUpgradeHelper
             try
             {
                 // Download catalog file
-                if (isCatalogFileDownloaded && SupportAssitInstallerPackage.DownloadCatalogFile(string.Empty) && SupportAssitInstallerPackage.ValidateCatalogFileCertificate()
+                if (isCatalogFileDownloaded && SupportAssitInstallerPackage.DownloadCatalogFile(url) && SupportAssitInstallerPackage.ValidateCatalogFileCertificate()
                     && SupportAssitInstallerPackage.DeCompressCatalogFile())
                 {
                     successStatus = true;

@@ -1175,6 +1175,8 @@ namespace Torritix.Services.SupportAssist.AutoUpgradeHelper
                 {
                     logger.Info("Start reading Downloadpath from catalog file.");
                     packagepath = this.SupportAssistAgentCatalogFileReader.GetLatestsupportAssistAgentDownloadLocation(this.LocalDownloadedUncompressedCatalogFile);
+                    // The single agent is downloaded to the file deleted above.
+                    DownloadApplicationFileName = this.AutoUpdateSettings.SupportAssistAgentExeFileName;
                 }
                 else
                 {
@@ -2069,6 +2071,14 @@ namespace Torritix.Services.SupportAssist.AutoUpgradeHelper
                     exeProcess.StartInfo.Verb = SupportAssistConstants.RunAsVerb;
                     exeProcess.StartInfo.CreateNoWindow = true;
                     exeProcess.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
+                    exeProcess.Start();
+                }
+                else
+                {
+                    // The single-agent catalog selects no product: the downloaded agent itself
+                    // is started.
+                    exeProcess.StartInfo.FileName = this.DownloadApplicationPath;
+                    exeProcess.StartInfo.UseShellExecute = false;
                     exeProcess.Start();
                 }
 

@@ -1,3 +1,4 @@
+using AutoUpdateExample;
 using System.IO;
 using System.Linq;
 using Torritix.Services.SupportAssist.AutoUpgradeHelper;
@@ -9,12 +10,12 @@ namespace AutoUpgradeHelper.Tests
 {
     public class CabUtilityTests
     {
-        private readonly string folder = ContainerFactory.NewFolder();
+        private readonly string folder = TestFolder.New();
         private readonly IAutoUpdate autoUpdate;
 
         public CabUtilityTests()
         {
-            autoUpdate = ContainerFactory.Create(null, folder).Resolve<IAutoUpdate>();
+            autoUpdate = Program.CreateContainer(null, folder).Resolve<IAutoUpdate>();
         }
 
         [Fact]
@@ -22,14 +23,14 @@ namespace AutoUpgradeHelper.Tests
         {
             string catalog = Path.Combine(folder, "catalog-source.xml");
             File.WriteAllText(catalog, string.Concat(Enumerable.Range(0, 4000).Select(line => "<Line>" + line + "</Line>\n")));
-            string output = ContainerFactory.NewFolder();
+            string output = TestFolder.New();
 
             string message = autoUpdate.GenerateCatalogCabFile(catalog, output);
 
             string cab = Path.Combine(output, "SupportAssistAgentCatalogCompressed.cab");
             Assert.Equal(string.Format(ApplicationMessage.CatalogCabFileGenerated, cab), message);
             Assert.False(File.Exists(Path.Combine(folder, "SupportAssistAgentCatalog.xml")));
-            string unpacked = ContainerFactory.NewFolder();
+            string unpacked = TestFolder.New();
             Assert.True(CabUtility.Decompress(cab, unpacked));
             Assert.Equal(File.ReadAllText(catalog), File.ReadAllText(Path.Combine(unpacked, "SupportAssistAgentCatalog.xml")));
         }
@@ -63,7 +64,7 @@ namespace AutoUpgradeHelper.Tests
             string cab = Path.Combine(folder, "signed.cab");
             CabUtility.Compress(new[] { source }, cab);
             Signer.Sign(cab);
-            string unpacked = ContainerFactory.NewFolder();
+            string unpacked = TestFolder.New();
 
             Assert.True(CabUtility.Decompress(cab, unpacked));
             Assert.Equal("<SupportAssistAgentConfiguration />", File.ReadAllText(Path.Combine(unpacked, "SupportAssistAgentConfiguration.xml")));

@@ -1,3 +1,4 @@
+using AutoUpdateExample;
 using System;
 using System.IO;
 using Torritix.Services.SupportAssist.AutoUpgradeHelper;
@@ -40,8 +41,8 @@ namespace AutoUpgradeHelper.Tests
   </Bundle>
 </TorritixSoftware>";
 
-        private readonly string catalogFile = Path.Combine(ContainerFactory.NewFolder(), "SupportAssistAgentCatalog.xml");
-        private readonly ISupportAssistAgentCatalogFileReader reader = ContainerFactory.Create(null, null).Resolve<ISupportAssistAgentCatalogFileReader>();
+        private readonly string catalogFile = Path.Combine(TestFolder.New(), "SupportAssistAgentCatalog.xml");
+        private readonly ISupportAssistAgentCatalogFileReader reader = Program.CreateContainer(null, null).Resolve<ISupportAssistAgentCatalogFileReader>();
 
         [Fact]
         public void ReadsEveryValueOfTheCatalog()

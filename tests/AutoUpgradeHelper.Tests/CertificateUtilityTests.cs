@@ -7,7 +7,7 @@ namespace AutoUpgradeHelper.Tests
 {
     public class CertificateUtilityTests
     {
-        private readonly string folder = ContainerFactory.NewFolder();
+        private readonly string folder = TestFolder.New();
 
         private string Cabinet()
         {

@@ -1,3 +1,4 @@
+using AutoUpdateExample;
 using System.IO;
 using Torritix.Services.SupportAssist.AutoUpgradeHelper;
 using Torritix.Services.SupportAssist.DomainModel.Generated;
@@ -8,12 +9,12 @@ namespace AutoUpgradeHelper.Tests
 {
     public class ConfigurationReaderWriterTests
     {
-        private readonly string folder = ContainerFactory.NewFolder();
+        private readonly string folder = TestFolder.New();
         private readonly IConfigurationReaderWriter readerWriter;
 
         public ConfigurationReaderWriterTests()
         {
-            readerWriter = ContainerFactory.Create(null, folder).Resolve<IConfigurationReaderWriter>();
+            readerWriter = Program.CreateContainer(null, folder).Resolve<IConfigurationReaderWriter>();
         }
 
         [Fact]

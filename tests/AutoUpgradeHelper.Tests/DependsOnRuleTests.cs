@@ -1,3 +1,4 @@
+using AutoUpdateExample;
 using System;
 using System.IO;
 using System.Linq;
@@ -21,7 +22,7 @@ namespace AutoUpgradeHelper.Tests
         private const string MarvellGroup = "<Categories><Category Property='DriverVersion' Class='Win32_PnPSignedDriver' Where=\"DeviceID like '%_x64_%'\"><Include>^2\\.</Include></Category></Categories>";
 
         private readonly UpdateServer server = new UpdateServer();
-        private readonly string downloadFolder = ContainerFactory.NewFolder();
+        private readonly string downloadFolder = TestFolder.New();
         private readonly ISupportAssistInstallerPackage package;
 
         public DependsOnRuleTests()
@@ -34,7 +35,7 @@ namespace AutoUpgradeHelper.Tests
             {
                 File.WriteAllText(Path.Combine(server.Folder, product + ".exe"), product);
             }
-            package = ContainerFactory.Create(server.Url, downloadFolder).Resolve<ISupportAssistInstallerPackage>();
+            package = Program.CreateContainer(server.Url, downloadFolder).Resolve<ISupportAssistInstallerPackage>();
         }
 
         public void Dispose()

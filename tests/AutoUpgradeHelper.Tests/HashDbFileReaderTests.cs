@@ -1,3 +1,4 @@
+using AutoUpdateExample;
 using System.IO;
 using Torritix.Services.SupportAssist.AutoUpgradeHelper;
 using Torritix.Services.SupportAssist.DomainModel.Generated;
@@ -11,7 +12,7 @@ namespace AutoUpgradeHelper.Tests
         [Fact]
         public void ReadsTheHashDbCatalog()
         {
-            string catalogFile = Path.Combine(ContainerFactory.NewFolder(), "SupportAssistAgentHashDbCatalog.xml");
+            string catalogFile = Path.Combine(TestFolder.New(), "SupportAssistAgentHashDbCatalog.xml");
             File.WriteAllText(catalogFile, @"<HashDB CatalogVersion='5' BaseLocation='http://updates.example/db/'>
   <BaseHashDBProduct>
     <Product ID='B' DisplayName='Base' Version='200' DownloadPathURL='base.cab' DownloadFilehash='AA'>
@@ -22,7 +23,7 @@ namespace AutoUpgradeHelper.Tests
     <Product ID='U' DisplayName='Update' Version='201' DownloadPathURL='update.cab' DownloadFilehash='BB' />
   </UpdateHashDBProduct>
 </HashDB>");
-            ISupportAssistAgentHashDbFileReader reader = ContainerFactory.Create(null, null).Resolve<ISupportAssistAgentHashDbFileReader>();
+            ISupportAssistAgentHashDbFileReader reader = Program.CreateContainer(null, null).Resolve<ISupportAssistAgentHashDbFileReader>();
 
             HashDB hashDb = reader.ReadSupportAssistAgentHashDbDetails(catalogFile);
 

@@ -30,7 +30,7 @@ namespace AutoUpgradeHelper.Tests
 
         public string Url { get; private set; }
 
-        public string Folder { get; } = ContainerFactory.NewFolder();
+        public string Folder { get; } = TestFolder.New();
 
         private void Serve(IAsyncResult result)
         {

@@ -1,19 +1,22 @@
-using System.IO;
+using System;
+using System.Diagnostics;
 using Torritix.Services.SupportAssist.ApplicationSettings;
 using Torritix.Services.SupportAssist.AutoUpgradeHelper;
 using Torritix.Services.SupportAssist.DomainModel;
+using Torritix.Services.SupportAssist.DomainModel.Generated;
 using Torritix.Services.SupportAssist.DownloadManager;
 using Torritix.Services.SupportAssist.SupportAssistCore;
 using Unity;
 
-namespace AutoUpgradeHelper.Tests
+namespace AutoUpdateExample
 {
     /// <summary>
-    /// Joins the library's classes in a Unity container, as the host does.
+    /// Does the host's part: joins the library's classes in a Unity container, sets the settings
+    /// and runs the self-upgrade.
     /// </summary>
-    internal static class ContainerFactory
+    public static class Program
     {
-        public static IUnityContainer Create(string serverUrl, string downloadFolder)
+        public static IUnityContainer CreateContainer(string serverUrl, string downloadFolder)
         {
             IUnityContainer container = new UnityContainer();
             container.RegisterType<IAutoUpdate, AutoUpdate>();
@@ -27,11 +30,20 @@ namespace AutoUpgradeHelper.Tests
             return container;
         }
 
-        public static string NewFolder()
+        public static int Main(string[] args)
         {
-            string folder = Path.Combine(Path.GetTempPath(), "AutoUpgradeHelperTests", Path.GetRandomFileName());
-            Directory.CreateDirectory(folder);
-            return folder;
+            if (args.Length != 4)
+            {
+                Console.Error.WriteLine("Usage: AutoUpdateExample.exe <serverUrl> <downloadFolder> <installedVersion> <projectType>");
+                return 2;
+            }
+
+            Trace.Listeners.Add(new ConsoleTraceListener(true));
+            IAutoUpdate autoUpdate = CreateContainer(args[0], args[1]).Resolve<IAutoUpdate>();
+            SupportAssistAgentConfiguration configuration;
+            bool upgraded = autoUpdate.TriggerAutoUpdate(args[2], "true", (EProjectType)Enum.Parse(typeof(EProjectType), args[3]), out configuration);
+            Console.WriteLine(upgraded ? "Upgrade started." : "No upgrade.");
+            return upgraded ? 0 : 1;
         }
     }
 }
