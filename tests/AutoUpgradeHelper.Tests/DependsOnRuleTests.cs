@@ -41,7 +41,7 @@ namespace AutoUpgradeHelper.Tests
         public void Dispose()
         {
             Environment.SetEnvironmentVariable("WMI_REPOSITORY", null);
-            Registry.LocalMachine.DeleteSubKeyTree(MarvellKey, false);
+            Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\Modular Enterprise Backup", false);
             server.Dispose();
         }
 
