@@ -92,6 +92,7 @@ namespace Torritix.Services.SupportAssist.AutoUpgradeHelper
             }
             catch (Exception exception)
             {
+                successStatus = false;
                 logger.Error(string.Format(TraceLogConstant.AutoUpgradeHelper + TraceLogConstant.Exception_Message, exception.Message));
             }
             finally
@@ -173,13 +174,11 @@ namespace Torritix.Services.SupportAssist.AutoUpgradeHelper
 
             bool successStatus = DeleteExistingFileBeforeUpdate();
             periodicConfig = new SupportAssistAgentConfiguration();
-            // This chain runs outside the try block, so an exception here reaches the caller
-            // without being logged.
-            successStatus = SupportAssitInstallerPackage.CreateTemporaryDownloadDirectory() && SupportAssitInstallerPackage.DownloadCatalogFile(string.Empty)
-                && SupportAssitInstallerPackage.ValidateCatalogFileCertificate() && SupportAssitInstallerPackage.DeCompressCatalogFile();
-
             try
             {
+                successStatus = SupportAssitInstallerPackage.CreateTemporaryDownloadDirectory() && SupportAssitInstallerPackage.DownloadCatalogFile(string.Empty)
+                    && SupportAssitInstallerPackage.ValidateCatalogFileCertificate() && SupportAssitInstallerPackage.DeCompressCatalogFile();
+
                 logger.Info("Started MSP download");
                 if (successStatus)
                 {
@@ -195,6 +194,7 @@ namespace Torritix.Services.SupportAssist.AutoUpgradeHelper
             }
             catch (Exception exception)
             {
+                successStatus = false;
                 logger.Error(string.Format("Exception during auto update- {0}", exception.Message));
             }
             finally

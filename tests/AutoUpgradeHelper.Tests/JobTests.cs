@@ -62,18 +62,21 @@ namespace AutoUpgradeHelper.Tests
         /// Publishes a signed agent package: a program that leaves "&lt;itself&gt;.ran" when it runs.
         /// </summary>
         /// <returns>its SHA-256</returns>
-        private string PublishAgent()
+        private string PublishAgent(bool signed = true)
         {
             string agent = Path.Combine(server.Folder, "Agent.exe");
             CompilerResults results = new CSharpCodeProvider().CompileAssemblyFromSource(new CompilerParameters { GenerateExecutable = true, OutputAssembly = agent },
                 "class Agent { static void Main() { System.IO.File.WriteAllText(System.Reflection.Assembly.GetEntryAssembly().Location + \".ran\", \"ran\"); } }");
             Assert.Empty(results.Errors);
-            Signer.Sign(agent);
+            if (signed)
+            {
+                Signer.Sign(agent);
+            }
             return Hash(agent);
         }
 
         /// <summary>
-        /// Publishes a signed cabinet of the given file names and contents.
+        /// Publishes a cabinet of the given file names and contents, signed unless signer is null.
         /// </summary>
         /// <returns>its SHA-256</returns>
         private string PublishCab(string name, string signer, params string[] namesAndContents)
@@ -87,7 +90,10 @@ namespace AutoUpgradeHelper.Tests
             }
             string cab = Path.Combine(server.Folder, name);
             CabUtility.Compress(files, cab);
-            Signer.Sign(cab, signer);
+            if (signer != null)
+            {
+                Signer.Sign(cab, signer);
+            }
             return Hash(cab);
         }
 
@@ -263,6 +269,26 @@ namespace AutoUpgradeHelper.Tests
             PublishCatalog(ProductBundle(new string('0', 64)));
 
             Assert.False(container.Resolve<IAutoUpdate>().TriggerAutoUpdate("3.5.0.0", "true", EProjectType.SRC_1_0));
+            Thread.Sleep(500);
+            Assert.False(File.Exists(installed));
+        }
+
+        [Fact]
+        public void UnsignedCatalogOrPackageMeansNoUpgradeAndNothingRuns()
+        {
+            IAutoUpdate autoUpdate = container.Resolve<IAutoUpdate>();
+            SupportAssistAgentConfiguration configuration;
+            AntiVirusHashDb baseDb, updateDb;
+
+            // First an unsigned catalog offering a signed package, then a signed catalog offering
+            // an unsigned package with its right hash.
+            foreach (bool catalogSigned in new[] { false, true })
+            {
+                PublishCatalog(ProductBundle(PublishAgent(!catalogSigned)), signer: catalogSigned ? Signer.ProductSigner : null);
+
+                Assert.False(autoUpdate.TriggerAutoUpdate("3.5.0.0", "true", EProjectType.SRC_1_0, out configuration));
+                Assert.False(autoUpdate.TriggerMSPDownload("3.5.0.0", "true", EProjectType.SRC_1_0, out configuration, out baseDb, out updateDb, "100", "200"));
+            }
             Thread.Sleep(500);
             Assert.False(File.Exists(installed));
         }
