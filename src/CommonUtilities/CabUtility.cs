@@ -12,8 +12,6 @@ namespace Torritix.Services.SupportAssist.CommonUtilities
     {
         private const int HeaderSize = 36;
         private const int BlockSize = 32768;
-        private const ushort FlagPreviousCabinet = 0x0001;
-        private const ushort FlagNextCabinet = 0x0002;
         private const ushort FlagReservePresent = 0x0004;
         private const ushort CompressionNone = 0;
         private const ushort CompressionMsZip = 1;
@@ -123,13 +121,6 @@ namespace Torritix.Services.SupportAssist.CommonUtilities
                     reader.BaseStream.Position += headerReserve;
                 }
 
-                // The names of the previous and next cabinet and of their disks.
-                int names = ((flags & FlagPreviousCabinet) != 0 ? 2 : 0) + ((flags & FlagNextCabinet) != 0 ? 2 : 0);
-                for (int name = 0; name < names; name++)
-                {
-                    ReadName(reader);
-                }
-
                 byte[][] folders = new byte[folderCount][];
                 for (int folder = 0; folder < folderCount; folder++)
                 {
@@ -151,14 +142,12 @@ namespace Torritix.Services.SupportAssist.CommonUtilities
                     ushort folderIndex = reader.ReadUInt16();
                     reader.BaseStream.Position += 6;
                     string name = ReadName(reader);
-                    // 0xFFFD and 0xFFFF: continued from the previous cabinet, in the first folder;
-                    // 0xFFFE: continued in the next cabinet, in the last folder.
-                    byte[] data = folders[folderIndex < 0xFFFD ? folderIndex : (folderIndex == 0xFFFE ? folderCount - 1 : 0)];
+                    byte[] data = folders[folderIndex];
                     string target = Path.Combine(destinationFolder, name.Replace('\\', Path.DirectorySeparatorChar));
                     DirectoryUtility.CreateDirectory(Path.GetDirectoryName(target));
                     using (FileStream stream = File.Create(target))
                     {
-                        stream.Write(data, (int)Math.Min(offset, data.Length), (int)Math.Min(size, Math.Max(0, data.Length - offset)));
+                        stream.Write(data, (int)offset, (int)size);
                     }
                 }
             }

@@ -1,7 +1,8 @@
 using System;
 using System.Xml.Serialization;
 
-// XML classes of the hash database catalog, in the form xsd.exe gives.
+// XML classes of the hash database catalog, in the form xsd.exe gives; the DependsOn categories
+// have the shape of the agent catalog's.
 namespace Torritix.Services.SupportAssist.DomainModel.Generated
 {
     [Serializable]
@@ -48,22 +49,8 @@ namespace Torritix.Services.SupportAssist.DomainModel.Generated
 
     [Serializable]
     [XmlType(AnonymousType = true)]
-    public partial class HashDBProductCategoriesCategory
+    public partial class HashDBProductCategoriesCategory : TorritixSoftwareBundleProductCategoriesCategory
     {
-        [XmlElement("Include")]
-        public string[] Include { get; set; }
-
-        [XmlElement("Exclude")]
-        public string[] Exclude { get; set; }
-
-        [XmlAttribute]
-        public string Property { get; set; }
-
-        [XmlAttribute]
-        public string Class { get; set; }
-
-        [XmlAttribute]
-        public string Where { get; set; }
     }
 
     [Serializable]
@@ -92,21 +79,7 @@ namespace Torritix.Services.SupportAssist.DomainModel.Generated
 
     [Serializable]
     [XmlType(AnonymousType = true)]
-    public partial class HashDBProductCategoriesCategory1
+    public partial class HashDBProductCategoriesCategory1 : TorritixSoftwareBundleProductCategoriesCategory
     {
-        [XmlElement("Include")]
-        public string[] Include { get; set; }
-
-        [XmlElement("Exclude")]
-        public string[] Exclude { get; set; }
-
-        [XmlAttribute]
-        public string Property { get; set; }
-
-        [XmlAttribute]
-        public string Class { get; set; }
-
-        [XmlAttribute]
-        public string Where { get; set; }
     }
 }

@@ -1,7 +1,8 @@
 using System;
 using System.Xml.Serialization;
 
-// XML classes of the agent catalog (SupportAssistAgentCatalog.xml), in the form xsd.exe gives.
+// XML classes of the agent catalog (SupportAssistAgentCatalog.xml), in the form xsd.exe gives;
+// a class of the same shape as an earlier one derives from it.
 namespace Torritix.Services.SupportAssist.DomainModel.Generated
 {
     [Serializable]
@@ -103,19 +104,8 @@ namespace Torritix.Services.SupportAssist.DomainModel.Generated
 
     [Serializable]
     [XmlType(AnonymousType = true)]
-    public partial class TorritixSoftwareBundleProductVersion1
+    public partial class TorritixSoftwareBundleProductVersion1 : TorritixSoftwareBundleProductVersion
     {
-        [XmlAttribute]
-        public string MajorVersion { get; set; }
-
-        [XmlAttribute]
-        public string MinorVersion { get; set; }
-
-        [XmlAttribute]
-        public string BuildNumber { get; set; }
-
-        [XmlAttribute]
-        public string Revision { get; set; }
     }
 
     [Serializable]
@@ -172,38 +162,13 @@ namespace Torritix.Services.SupportAssist.DomainModel.Generated
 
     [Serializable]
     [XmlType(AnonymousType = true)]
-    public partial class TorritixSoftwareBundleProductVersion2
+    public partial class TorritixSoftwareBundleProductVersion2 : TorritixSoftwareBundleProductVersion
     {
-        [XmlAttribute]
-        public string MajorVersion { get; set; }
-
-        [XmlAttribute]
-        public string MinorVersion { get; set; }
-
-        [XmlAttribute]
-        public string BuildNumber { get; set; }
-
-        [XmlAttribute]
-        public string Revision { get; set; }
     }
 
     [Serializable]
     [XmlType(AnonymousType = true)]
-    public partial class TorritixSoftwareBundleProductCategoriesCategory1
+    public partial class TorritixSoftwareBundleProductCategoriesCategory1 : TorritixSoftwareBundleProductCategoriesCategory
     {
-        [XmlElement("Include")]
-        public string[] Include { get; set; }
-
-        [XmlElement("Exclude")]
-        public string[] Exclude { get; set; }
-
-        [XmlAttribute]
-        public string Property { get; set; }
-
-        [XmlAttribute]
-        public string Class { get; set; }
-
-        [XmlAttribute]
-        public string Where { get; set; }
     }
 }
