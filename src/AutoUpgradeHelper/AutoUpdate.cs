@@ -496,7 +496,7 @@ namespace Torritix.Services.SupportAssist.AutoUpgradeHelper
                 {
                     return ApplicationMessage.CatalogFileInvalid;
                 }
-                else if (catalogFile.Length <= 0)
+                else if (new FileInfo(catalogFile).Length <= 0)
                 {
                     return ApplicationMessage.CatalogFileInvalid;
                 }

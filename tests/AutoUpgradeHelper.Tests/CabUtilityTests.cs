@@ -44,6 +44,11 @@ namespace AutoUpgradeHelper.Tests
 
             Assert.Equal(ApplicationMessage.CatalogFileRequired, autoUpdate.GenerateCatalogCabFile("", folder));
             Assert.Equal(ApplicationMessage.CatalogFileInvalid, autoUpdate.GenerateCatalogCabFile(catalog + ".missing", folder));
+            string empty = Path.Combine(folder, "empty.xml");
+            File.WriteAllText(empty, "");
+            string output = TestFolder.New();
+            Assert.Equal(ApplicationMessage.CatalogFileInvalid, autoUpdate.GenerateCatalogCabFile(empty, output));
+            Assert.False(File.Exists(Path.Combine(output, "SupportAssistAgentCatalogCompressed.cab")));
             Assert.Equal(string.Format(ApplicationMessage.CatalogCabFileExists, Path.Combine(folder, "SupportAssistAgentCatalogCompressed.cab")), autoUpdate.GenerateCatalogCabFile(catalog, folder));
         }
 
