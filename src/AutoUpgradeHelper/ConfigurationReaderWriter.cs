@@ -68,7 +68,7 @@ namespace Torritix.Services.SupportAssist.AutoUpgradeHelper
                         // only run while the wait keeps timing out.
                         for (int retryCount = 0; retryCount < ConfigurationLockRetryCount; retryCount++)
                         {
-                            waitStatus = configurationFileMutex.WaitOne(TimeSpan.FromSeconds(3));
+                            waitStatus = WaitForLock(configurationFileMutex);
 
                             if (waitStatus)
                             {
@@ -81,10 +81,6 @@ namespace Torritix.Services.SupportAssist.AutoUpgradeHelper
                                 }
                             }
                         }
-                    }
-                    catch (AbandonedMutexException exception)
-                    {
-                        logger.Info(ApplicationConstants.AbandonedMutexExceptionWarningText, exception);
                     }
                     finally
                     {
@@ -101,8 +97,8 @@ namespace Torritix.Services.SupportAssist.AutoUpgradeHelper
             {
                 logger.Error(ApplicationConstants.SupportAssistConfigurationFileReadErrorText, exception);
             }
-            // Reached when all three waits time out, when an abandoned mutex was hit, or when
-            // reading fails; the caller gets defaults rather than null.
+            // Reached when all three waits time out or when reading fails; the caller gets
+            // defaults rather than null.
             return new SupportAssistAgentConfiguration();
         }
 
@@ -129,7 +125,7 @@ namespace Torritix.Services.SupportAssist.AutoUpgradeHelper
                     {
                         for (int retryCount = 0; retryCount < ConfigurationLockRetryCount; retryCount++)
                         {
-                            waitStatus = configurationFileMutex.WaitOne(TimeSpan.FromSeconds(3));
+                            waitStatus = WaitForLock(configurationFileMutex);
 
                             if (waitStatus)
                             {
@@ -146,10 +142,6 @@ namespace Torritix.Services.SupportAssist.AutoUpgradeHelper
                             }
                         }
 
-                    }
-                    catch (AbandonedMutexException exception)
-                    {
-                        logger.Info(ApplicationConstants.AbandonedMutexExceptionWarningText, exception);
                     }
                     finally
                     {
@@ -198,7 +190,7 @@ namespace Torritix.Services.SupportAssist.AutoUpgradeHelper
                     {
                         for (int retryCount = 0; retryCount < ConfigurationLockRetryCount; retryCount++)
                         {
-                            waitStatus = configurationFileMutex.WaitOne(TimeSpan.FromSeconds(3));
+                            waitStatus = WaitForLock(configurationFileMutex);
 
                             if (waitStatus)
                             {
@@ -209,10 +201,6 @@ namespace Torritix.Services.SupportAssist.AutoUpgradeHelper
                                 }
                             }
                         }
-                    }
-                    catch (AbandonedMutexException exception)
-                    {
-                        logger.Info(ApplicationConstants.AbandonedMutexExceptionWarningText, exception);
                     }
                     finally
                     {
@@ -261,7 +249,7 @@ namespace Torritix.Services.SupportAssist.AutoUpgradeHelper
                     {
                         for (int retryCount = 0; retryCount < ConfigurationLockRetryCount; retryCount++)
                         {
-                            waitStatus = configurationFileMutex.WaitOne(TimeSpan.FromSeconds(3));
+                            waitStatus = WaitForLock(configurationFileMutex);
 
                             if (waitStatus)
                             {
@@ -288,6 +276,23 @@ namespace Torritix.Services.SupportAssist.AutoUpgradeHelper
             }
             // Also reached when all three waits time out.
             return null;
+        }
+
+        /// <summary>
+        /// Waits up to 3 seconds for the configuration lock. A lock whose owner ended without
+        /// releasing it passes to this thread, so it counts as taken and is released by the caller.
+        /// </summary>
+        private static bool WaitForLock(Mutex configurationFileMutex)
+        {
+            try
+            {
+                return configurationFileMutex.WaitOne(TimeSpan.FromSeconds(3));
+            }
+            catch (AbandonedMutexException exception)
+            {
+                logger.Info(ApplicationConstants.AbandonedMutexExceptionWarningText, exception);
+                return true;
+            }
         }
     }
 }

@@ -737,7 +737,7 @@ namespace Torritix.Services.SupportAssist.AutoUpgradeHelper
                                             // result.
                                             if (ApplicationConfiguration.AppSettings.IsCommercial)
                                             {
-                                                RegistryKey localMachine64 = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\WOW6432Node\Modular Enterprise Backup\config");
+                                                using (RegistryKey localMachine64 = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\WOW6432Node\Modular Enterprise Backup\config"))
                                                 if (localMachine64 != null)
                                                 {
                                                     // The registry value is cast to string. A missing
@@ -747,7 +747,7 @@ namespace Torritix.Services.SupportAssist.AutoUpgradeHelper
                                                 }
                                                 else
                                                 {
-                                                    RegistryKey localMachine32 = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Modular Enterprise Backup\config");
+                                                    using (RegistryKey localMachine32 = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Modular Enterprise Backup\config"))
                                                     if (localMachine32 != null)
                                                     {
                                                         propertyValue = (string)localMachine32.GetValue(property);
@@ -756,14 +756,14 @@ namespace Torritix.Services.SupportAssist.AutoUpgradeHelper
                                             }
                                             else
                                             {
-                                                RegistryKey localMachine32 = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Modular Enterprise Backup\config");
+                                                using (RegistryKey localMachine32 = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Modular Enterprise Backup\config"))
                                                 if (localMachine32 != null)
                                                 {
                                                     propertyValue = (string)localMachine32.GetValue(property);
                                                 }
                                                 else
                                                 {
-                                                    RegistryKey localMachine64 = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\WOW6432Node\Modular Enterprise Backup\config");
+                                                    using (RegistryKey localMachine64 = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\WOW6432Node\Modular Enterprise Backup\config"))
                                                     if (localMachine64 != null)
                                                     {
                                                         propertyValue = (string)localMachine64.GetValue(property);
@@ -1012,14 +1012,14 @@ namespace Torritix.Services.SupportAssist.AutoUpgradeHelper
                                 !string.IsNullOrEmpty(where) &&
                                 where.ToLower().Contains("_x64_"))
                             {
-                                RegistryKey localMachine64 = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\WOW6432Node\Modular Enterprise Backup\config");
+                                using (RegistryKey localMachine64 = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\WOW6432Node\Modular Enterprise Backup\config"))
                                 if (localMachine64 != null)
                                 {
                                     propertyValue = (string)localMachine64.GetValue(property);
                                 }
                                 else
                                 {
-                                    RegistryKey localMachine32 = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Modular Enterprise Backup\config");
+                                    using (RegistryKey localMachine32 = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Modular Enterprise Backup\config"))
                                     if (localMachine32 != null)
                                     {
                                         propertyValue = (string)localMachine32.GetValue(property);

@@ -1,5 +1,7 @@
 using AutoUpdateExample;
+using System;
 using System.IO;
+using System.Threading;
 using Torritix.Services.SupportAssist.AutoUpgradeHelper;
 using Torritix.Services.SupportAssist.DomainModel.Generated;
 using Unity;
@@ -60,6 +62,35 @@ namespace AutoUpgradeHelper.Tests
 
             Assert.NotNull(read);
             Assert.Null(read.PeriodicConfiguration);
+        }
+
+        [Fact]
+        public void LockLeftByAnEndedOwnerIsTakenOverThenReleased()
+        {
+            File.WriteAllText(Path.Combine(folder, "SupportAssistOutofPlanConfiguration.xml"), "<SupportAssistOutofPlanConfiguration />");
+            File.WriteAllText(Path.Combine(folder, "SupportAssistFeatureSettings.xml"), "<SupportAssistFeatureSettings />");
+
+            Assert.True(AbandonLock());
+            readerWriter.Write(new SupportAssistAgentConfiguration { PeriodicConfiguration = new SupportAssistAgentConfigurationPeriodicConfiguration { IsBradburyEnabled = true } }, folder);
+            Assert.True(AbandonLock());
+            Assert.True(readerWriter.Read(folder).PeriodicConfiguration.IsBradburyEnabled);
+            Assert.True(AbandonLock());
+            Assert.NotNull(readerWriter.ReadOOPConfiguration(folder));
+            Assert.True(AbandonLock());
+            Assert.NotNull(readerWriter.ReadFeatureSettings(folder));
+        }
+
+        /// <summary>
+        /// Takes the configuration lock on a thread that ends without releasing it, as a process
+        /// that exits while writing would; false when the lock is still held.
+        /// </summary>
+        private static bool AbandonLock()
+        {
+            bool taken = false;
+            Thread owner = new Thread(() => taken = new Mutex(false, "Torritix_SupportAssistAgent_ConfigurationLock").WaitOne(TimeSpan.FromSeconds(1)));
+            owner.Start();
+            owner.Join();
+            return taken;
         }
     }
 }
