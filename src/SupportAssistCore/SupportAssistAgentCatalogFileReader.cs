@@ -57,9 +57,8 @@ namespace Torritix.Services.SupportAssist.SupportAssistCore
                 {
 
                     // TargetOSes is read by position, with index 1 for a 64-bit machine and index
-                    // 0 otherwise. The Length > 0 check covers only index 0, so a catalog with a
-                    // single entry makes this branch throw on 64-bit.
-                    if (SystemUtility.Is64Bit)
+                    // 0 otherwise. A catalog with a single entry gives index 0 on every machine.
+                    if (SystemUtility.Is64Bit && torritixSoftwareBundle.Product.TargetOSes.Length > 1)
                     {
                         downLoadURL = torritixSoftwareBundle.Product.TargetOSes[1] != null ?
                             torritixSoftwareBundle.Product.TargetOSes[1].DownloadPathURL : null;
@@ -106,7 +105,7 @@ namespace Torritix.Services.SupportAssist.SupportAssistCore
                 {
                     // This uses the same index rule as the download location, so the hash always
                     // belongs to the same TargetOS entry as the URL for this machine.
-                    if (SystemUtility.Is64Bit)
+                    if (SystemUtility.Is64Bit && torritixSoftwareBundle.Product.TargetOSes.Length > 1)
                     {
                         hash = torritixSoftwareBundle.Product.TargetOSes[1] != null ?
                             torritixSoftwareBundle.Product.TargetOSes[1].DownloadFilehash : null;
