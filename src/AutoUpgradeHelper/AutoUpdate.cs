@@ -135,15 +135,15 @@ namespace Torritix.Services.SupportAssist.AutoUpgradeHelper
         public bool CheckForHigherVersion(String installedVersionValue, EProjectType projectType)
         {
             bool isHigherVersionAvailable = false;
-            bool isCatalogFileDownloaded = false;
+            bool isTemporaryDirectoryCreated = false;
 
             // Create a temp directory
-            isCatalogFileDownloaded = SupportAssitInstallerPackage.CreateTemporaryDownloadDirectory();
+            isTemporaryDirectoryCreated = SupportAssitInstallerPackage.CreateTemporaryDownloadDirectory();
 
             try
             {
                 // Download catalog file
-                if (isCatalogFileDownloaded && SupportAssitInstallerPackage.DownloadCatalogFile(string.Empty) && SupportAssitInstallerPackage.ValidateCatalogFileCertificate() && SupportAssitInstallerPackage.DeCompressCatalogFile())
+                if (isTemporaryDirectoryCreated && SupportAssitInstallerPackage.DownloadCatalogFile(string.Empty) && SupportAssitInstallerPackage.ValidateCatalogFileCertificate() && SupportAssitInstallerPackage.DeCompressCatalogFile())
                 {
                     // Any exception in the chain leaves the result false, so a failure reads as
                     // "no newer version".
@@ -231,13 +231,13 @@ namespace Torritix.Services.SupportAssist.AutoUpgradeHelper
             updateHashDb = null;
             configuration = null;
             bool successStatus = false;
-            bool isCatalogFileDownloaded = false;
+            bool isTemporaryDirectoryCreated = false;
             // Directory creation has its own try block, so a failure here is logged and the
             // catalog steps are skipped rather than aborting the method.
             try
             {
                 // Create a temp directory
-                isCatalogFileDownloaded = SupportAssitInstallerPackage.CreateTemporaryDownloadDirectory();
+                isTemporaryDirectoryCreated = SupportAssitInstallerPackage.CreateTemporaryDownloadDirectory();
             }
             catch (Exception exception)
             {
@@ -247,7 +247,7 @@ namespace Torritix.Services.SupportAssist.AutoUpgradeHelper
             try
             {
                 // Download catalog file
-                if (isCatalogFileDownloaded && SupportAssitInstallerPackage.DownloadCatalogFile(url) && SupportAssitInstallerPackage.ValidateCatalogFileCertificate()
+                if (isTemporaryDirectoryCreated && SupportAssitInstallerPackage.DownloadCatalogFile(url) && SupportAssitInstallerPackage.ValidateCatalogFileCertificate()
                     && SupportAssitInstallerPackage.DeCompressCatalogFile())
                 {
                     successStatus = true;
@@ -266,7 +266,7 @@ namespace Torritix.Services.SupportAssist.AutoUpgradeHelper
                 // The project type comes from application settings rather than from a parameter.
                 EProjectType projectType = ApplicationConfiguration.AppSettings.IsCommercial ? EProjectType.Commercial : EProjectType.Consumer;
                 // Download the SRE hash DB file if higher version of SRE HashDB file is available
-                bool result = DownloadSREHashDBFile(baseHashDbVersion, updateHashDbVersion, projectType, out baseHashDb, out updateHashDb);
+                DownloadSREHashDBFile(baseHashDbVersion, updateHashDbVersion, projectType, out baseHashDb, out updateHashDb);
             }
             if(baseHashDb!=null)
                 logger.Info("Base Hash Downloaded");
@@ -329,8 +329,7 @@ namespace Torritix.Services.SupportAssist.AutoUpgradeHelper
                     // Directory.GetFiles does not guarantee an order, so when several CSV files
                     // exist, the one chosen is arbitrary. An empty string means the directory is
                     // missing or holds no CSV file.
-                    string firstMatchingFile = (from file in files
-                                                select file).FirstOrDefault();
+                    string firstMatchingFile = files.FirstOrDefault();
                     if (!string.IsNullOrEmpty(firstMatchingFile))
                     {
                         csvFile = Path.GetFileName(firstMatchingFile);
@@ -353,7 +352,7 @@ namespace Torritix.Services.SupportAssist.AutoUpgradeHelper
                 // can arrive while the other does not.
                 if (SupportAssitInstallerPackage.CheckHigherVersionOfBaseHashDbIsAvailable(baseHashDbVersion))
                 {
-                    bool sreFolderCreated = SupportAssitInstallerPackage.CreateSreFolderForDb(sreInstallationPath);
+                    SupportAssitInstallerPackage.CreateSreFolderForDb(sreInstallationPath);
                     // A failed download forces the output to null, so the caller treats it as not
                     // downloaded.
                     if (!SupportAssitInstallerPackage.DownloadSupportAssistAgentHashDb(true, sreInstallationPath, out baseHashDb))
@@ -363,7 +362,7 @@ namespace Torritix.Services.SupportAssist.AutoUpgradeHelper
                 if (SupportAssitInstallerPackage.CheckHigherVersionOfUpdateHashDbIsAvailable(updateHashDbVersion))
                 {
 
-                    bool sreFolderCreated = SupportAssitInstallerPackage.CreateSreFolderForDb(sreInstallationPath);
+                    SupportAssitInstallerPackage.CreateSreFolderForDb(sreInstallationPath);
                     if (!SupportAssitInstallerPackage.DownloadSupportAssistAgentHashDb(false, sreInstallationPath, out updateHashDb))
                         updateHashDb = null;
                 }
