@@ -433,7 +433,7 @@ namespace Torritix.Services.SupportAssist.AutoUpgradeHelper
         public bool DownloadCatalogFile(string url = "", bool downloadDriverModelCabFile = false)
         {
             bool IsCatalogFileDownloadStarted = false;
-            string pkgResourceFileLocation = string.Empty; ;
+            string pkgResourceFileLocation = string.Empty;
             try
             {
                 // The same flag must be passed to the download, validate and decompress calls so
@@ -628,14 +628,14 @@ namespace Torritix.Services.SupportAssist.AutoUpgradeHelper
             }
 
             logger.Info("Started reading products details from catalog file.");
-            TorritixSoftwareBundleProduct4[] torritixSoftwareBundleProductCategories = this.SupportAssistAgentCatalogFileReader.GetCommercialProductsDetailFromCatalogFile(this.LocalDownloadedUncompressedCatalogFile);
-            if(torritixSoftwareBundleProductCategories == null || torritixSoftwareBundleProductCategories.Length == 0)
+            TorritixSoftwareBundleProduct4[] torritixSoftwareBundleProducts = this.SupportAssistAgentCatalogFileReader.GetCommercialProductsDetailFromCatalogFile(this.LocalDownloadedUncompressedCatalogFile);
+            if(torritixSoftwareBundleProducts == null || torritixSoftwareBundleProducts.Length == 0)
             {
                 logger.Info("Product details are not available in catalog.");
                 return false;
             }
 
-            List<TorritixSoftwareBundleProduct4> productList = torritixSoftwareBundleProductCategories.ToList();
+            List<TorritixSoftwareBundleProduct4> productList = torritixSoftwareBundleProducts.ToList();
             // A provisional default only. The loop below either replaces it with the accepted
             // product or clears it to null when a product is rejected.
             this.commercialProductFromCatalogFile = productList.FirstOrDefault();
@@ -651,9 +651,9 @@ namespace Torritix.Services.SupportAssist.AutoUpgradeHelper
                 Revision = Split_Array[3]
             };
 
-            foreach (TorritixSoftwareBundleProduct4 torritixSoftwareBundleProductCategory in productList)
+            foreach (TorritixSoftwareBundleProduct4 torritixSoftwareBundleProduct in productList)
             {
-                TorritixSoftwareBundleProductVersion2 supportassistlatestversion = torritixSoftwareBundleProductCategory.Version;
+                TorritixSoftwareBundleProductVersion2 supportassistlatestversion = torritixSoftwareBundleProduct.Version;
                 TorritixSoftwareBundleProductVersion latestAvailableversion = new TorritixSoftwareBundleProductVersion()
                 {
                     MajorVersion = supportassistlatestversion.MajorVersion,
@@ -662,17 +662,17 @@ namespace Torritix.Services.SupportAssist.AutoUpgradeHelper
                     Revision = supportassistlatestversion.Revision
                 };
 
-                logger.Info(string.Format("Latest Product agent version as per catalog is: {1} for {0}", torritixSoftwareBundleProductCategory.DisplayName, latestAvailableversion.MajorVersion + '.' + latestAvailableversion.MinorVersion + '.' + latestAvailableversion.BuildNumber + '.' + latestAvailableversion.Revision));
-                bool itemFoundToInclude = false;
+                logger.Info(string.Format("Latest Product agent version as per catalog is: {1} for {0}", torritixSoftwareBundleProduct.DisplayName, latestAvailableversion.MajorVersion + '.' + latestAvailableversion.MinorVersion + '.' + latestAvailableversion.BuildNumber + '.' + latestAvailableversion.Revision));
+                bool itemFoundToExclude = false;
                 bool validate = true;
-                logger.Info(string.Format("Validating product : {0}", torritixSoftwareBundleProductCategory.DisplayName));
+                logger.Info(string.Format("Validating product : {0}", torritixSoftwareBundleProduct.DisplayName));
                 if ((IsHigherVersionIsAvailable(currentrunningVersion, latestAvailableversion)))
                 {
-                    if (torritixSoftwareBundleProductCategory.DependsOn == null)
+                    if (torritixSoftwareBundleProduct.DependsOn == null)
                     {
-                        logger.Info(string.Format("{0} has no depends on, skipping depends on work, proceeding with product ID: {1}", torritixSoftwareBundleProductCategory.DisplayName, torritixSoftwareBundleProductCategory.ID));
+                        logger.Info(string.Format("{0} has no depends on, skipping depends on work, proceeding with product ID: {1}", torritixSoftwareBundleProduct.DisplayName, torritixSoftwareBundleProduct.ID));
                         higherVersionAvailable = true;
-                        commercialProductFromCatalogFile = torritixSoftwareBundleProductCategory;
+                        commercialProductFromCatalogFile = torritixSoftwareBundleProduct;
                         break;
                     }
                     // Each inner array of DependsOn is one group of conditions. A product is
@@ -680,18 +680,18 @@ namespace Torritix.Services.SupportAssist.AutoUpgradeHelper
                     // AND-ed conditions. If DependsOn is not null but has no groups, this loop
                     // never runs, both flags keep their starting values, and the product is
                     // accepted.
-                    foreach (TorritixSoftwareBundleProductCategoriesCategory1[] categories in torritixSoftwareBundleProductCategory.DependsOn.ToList())
+                    foreach (TorritixSoftwareBundleProductCategoriesCategory1[] categories in torritixSoftwareBundleProduct.DependsOn.ToList())
                     {
                         // The flags are reset for every group, so a failure in one group does not
                         // carry into the next.
-                        itemFoundToInclude = false;
+                        itemFoundToExclude = false;
                         validate = true;
                         foreach (TorritixSoftwareBundleProductCategoriesCategory1 category in categories.ToList())
                         {
                             // Checked at the top of the next condition. Once a condition in this
                             // group has been rejected, the rest of the group is skipped and the
                             // selected product is cleared.
-                            if (itemFoundToInclude || !validate)
+                            if (itemFoundToExclude || !validate)
                             {
                                 commercialProductFromCatalogFile = null;
                                 break;
@@ -722,7 +722,7 @@ namespace Torritix.Services.SupportAssist.AutoUpgradeHelper
                             // For the WMIResultClass/WMPropertyMarvell pair with a "_x64_" where
                             // clause, the value is read from the registry instead of the query
                             // result.
-                            if (className.ToString() == SupportAssistConstants.WMIResultClass)
+                            if (className == SupportAssistConstants.WMIResultClass)
                             {
                                 if (property.Equals(SupportAssistConstants.WMPropertyMarvell, StringComparison.OrdinalIgnoreCase))
                                 {
@@ -821,10 +821,10 @@ namespace Torritix.Services.SupportAssist.AutoUpgradeHelper
 
                             logger.Info(string.Format("Product return Value : {0} for query {1}", queryToSearch, propertyValue));
 
-                            // Despite its name, itemFoundToInclude is set when an exclude pattern
-                            // matches the value. A match rejects this condition, and so the whole
-                            // group. Patterns and values are both lower-cased, which makes
-                            // matching case-insensitive. Empty patterns are skipped.
+                            // itemFoundToExclude is set when an exclude pattern matches the
+                            // value. A match rejects this condition, and so the whole group.
+                            // Patterns and values are both lower-cased, which makes matching
+                            // case-insensitive. Empty patterns are skipped.
                             if (category.Exclude != null && category.Exclude.Length > 0)
                             {
                                 List<string> excludeList = category.Exclude.ToList();
@@ -837,7 +837,7 @@ namespace Torritix.Services.SupportAssist.AutoUpgradeHelper
                                             Regex regexToMatch = new Regex(item.ToLower());
                                             if (regexToMatch.IsMatch(propertyValue.ToLower()))
                                             {
-                                                itemFoundToInclude = true;
+                                                itemFoundToExclude = true;
                                                 break;
                                             }
                                         }
@@ -850,7 +850,7 @@ namespace Torritix.Services.SupportAssist.AutoUpgradeHelper
                             // false and fails the group. Every condition needs at least one
                             // matching include pattern to pass.
                             bool includeChecker = false;
-                            if (!itemFoundToInclude && category.Include != null && category.Include.Length > 0)
+                            if (!itemFoundToExclude && category.Include != null && category.Include.Length > 0)
                             {
                                 List<string> includeItems = category.Include.ToList();
                                 if (includeItems != null)
@@ -878,7 +878,7 @@ namespace Torritix.Services.SupportAssist.AutoUpgradeHelper
                       
                         // The group passed: it had no exclude match, and every condition had an
                         // include match. No further groups are evaluated.
-                        if (!itemFoundToInclude & validate)
+                        if (!itemFoundToExclude & validate)
                         {
                             break;
                         }
@@ -886,7 +886,7 @@ namespace Torritix.Services.SupportAssist.AutoUpgradeHelper
 
                     // After the loop this reflects the last group evaluated. It is true only if
                     // that group is the one that passed.
-                    higherVersionAvailable = ((!itemFoundToInclude) & validate);
+                    higherVersionAvailable = ((!itemFoundToExclude) & validate);
                 }
                 else
                 {
@@ -901,8 +901,8 @@ namespace Torritix.Services.SupportAssist.AutoUpgradeHelper
                 // selection used by the download, hash check and upgrade steps.
                 if (higherVersionAvailable)
                 {
-                    commercialProductFromCatalogFile = torritixSoftwareBundleProductCategory;
-                    logger.Info(string.Format("{0} has include & exclude rule, validated and Product ID to take this update is {1}", torritixSoftwareBundleProductCategory.DisplayName, torritixSoftwareBundleProductCategory.ID));
+                    commercialProductFromCatalogFile = torritixSoftwareBundleProduct;
+                    logger.Info(string.Format("{0} has include & exclude rule, validated and Product ID to take this update is {1}", torritixSoftwareBundleProduct.DisplayName, torritixSoftwareBundleProduct.ID));
                     break;
                 }            
             }
@@ -930,14 +930,14 @@ namespace Torritix.Services.SupportAssist.AutoUpgradeHelper
             }
 
             logger.Info("Started reading products details from catalog file.");
-            TorritixSoftwareBundleProduct2[] torritixSoftwareBundleProductCategories = this.SupportAssistAgentCatalogFileReader.GetConsumerProductsDetailFromCatalogFile(this.LocalDownloadedUncompressedCatalogFile);
-            if(torritixSoftwareBundleProductCategories == null || torritixSoftwareBundleProductCategories.Length == 0)
+            TorritixSoftwareBundleProduct2[] torritixSoftwareBundleProducts = this.SupportAssistAgentCatalogFileReader.GetConsumerProductsDetailFromCatalogFile(this.LocalDownloadedUncompressedCatalogFile);
+            if(torritixSoftwareBundleProducts == null || torritixSoftwareBundleProducts.Length == 0)
             {
                 logger.Info("Product details are not available in catalog.");
                 return false;
             }
 
-            List<TorritixSoftwareBundleProduct2> productList = torritixSoftwareBundleProductCategories.ToList();
+            List<TorritixSoftwareBundleProduct2> productList = torritixSoftwareBundleProducts.ToList();
             // A provisional selection, replaced by the accepted product or cleared to null during
             // the loop.
             this.consumerProductFromCatalogFile = productList.FirstOrDefault();
@@ -951,9 +951,9 @@ namespace Torritix.Services.SupportAssist.AutoUpgradeHelper
                 Revision = Split_Array[3]
             };
 
-            foreach (TorritixSoftwareBundleProduct2 torritixSoftwareBundleProductCategory in productList)
+            foreach (TorritixSoftwareBundleProduct2 torritixSoftwareBundleProduct in productList)
             {
-                TorritixSoftwareBundleProductVersion1 supportassistlatestversion = torritixSoftwareBundleProductCategory.Version;
+                TorritixSoftwareBundleProductVersion1 supportassistlatestversion = torritixSoftwareBundleProduct.Version;
                 TorritixSoftwareBundleProductVersion latestAvailableversion = new TorritixSoftwareBundleProductVersion()
                 {
                     MajorVersion = supportassistlatestversion.MajorVersion,
@@ -962,27 +962,27 @@ namespace Torritix.Services.SupportAssist.AutoUpgradeHelper
                     Revision = supportassistlatestversion.Revision
                 };
 
-                logger.Info(string.Format("Latest Product agent version as per catalog is: {1} for {0}", torritixSoftwareBundleProductCategory.DisplayName, latestAvailableversion.MajorVersion + '.' + latestAvailableversion.MinorVersion + '.' + latestAvailableversion.BuildNumber + '.' + latestAvailableversion.Revision));
-                bool itemFoundToInclude = false;
+                logger.Info(string.Format("Latest Product agent version as per catalog is: {1} for {0}", torritixSoftwareBundleProduct.DisplayName, latestAvailableversion.MajorVersion + '.' + latestAvailableversion.MinorVersion + '.' + latestAvailableversion.BuildNumber + '.' + latestAvailableversion.Revision));
+                bool itemFoundToExclude = false;
                 bool validate = true;
-                logger.Info(string.Format("Validating product : {0}", torritixSoftwareBundleProductCategory.DisplayName));
+                logger.Info(string.Format("Validating product : {0}", torritixSoftwareBundleProduct.DisplayName));
                 if ((IsHigherVersionIsAvailable(currentrunningVersion, latestAvailableversion)))
                 {
-                    if (torritixSoftwareBundleProductCategory.DependsOn == null)
+                    if (torritixSoftwareBundleProduct.DependsOn == null)
                     {
-                        logger.Info(string.Format("{0} has no depends on, skipping depends on work, proceeding with product ID: {1}", torritixSoftwareBundleProductCategory.DisplayName, torritixSoftwareBundleProductCategory.ID));
+                        logger.Info(string.Format("{0} has no depends on, skipping depends on work, proceeding with product ID: {1}", torritixSoftwareBundleProduct.DisplayName, torritixSoftwareBundleProduct.ID));
                         higherVersionAvailable = true;
-                        consumerProductFromCatalogFile = torritixSoftwareBundleProductCategory;
+                        consumerProductFromCatalogFile = torritixSoftwareBundleProduct;
                         break;
                     }
-                    foreach (TorritixSoftwareBundleProductCategoriesCategory[] categories in torritixSoftwareBundleProductCategory.DependsOn.ToList())
+                    foreach (TorritixSoftwareBundleProductCategoriesCategory[] categories in torritixSoftwareBundleProduct.DependsOn.ToList())
                     {
 
-                        itemFoundToInclude = false;
+                        itemFoundToExclude = false;
                         validate = true;
                         foreach (TorritixSoftwareBundleProductCategoriesCategory category in categories.ToList())
                         {
-                            if(itemFoundToInclude || !validate)
+                            if(itemFoundToExclude || !validate)
                             {
                                 consumerProductFromCatalogFile = null;
                                 break;
@@ -1007,7 +1007,7 @@ namespace Torritix.Services.SupportAssist.AutoUpgradeHelper
                             // clause reads only the registry: WOW6432Node first, then the native
                             // key. If neither key exists the value stays empty, and no WMI query
                             // is run for this condition.
-                            if (className.ToString() == SupportAssistConstants.WMIResultClass &&
+                            if (className == SupportAssistConstants.WMIResultClass &&
                                 property.Equals(SupportAssistConstants.WMPropertyMarvell, StringComparison.OrdinalIgnoreCase) &&
                                 !string.IsNullOrEmpty(where) &&
                                 where.ToLower().Contains("_x64_"))
@@ -1059,7 +1059,7 @@ namespace Torritix.Services.SupportAssist.AutoUpgradeHelper
                                             Regex regexToMatch = new Regex(item.ToLower());
                                             if (regexToMatch.IsMatch(propertyValue.ToLower()))
                                             {
-                                                itemFoundToInclude = true;
+                                                itemFoundToExclude = true;
                                                 break;
                                             }
                                         }
@@ -1070,7 +1070,7 @@ namespace Torritix.Services.SupportAssist.AutoUpgradeHelper
                             // A condition with no matching include pattern, or with no Include
                             // list at all, fails.
                             bool includeChecker = false;
-                            if (!itemFoundToInclude && category.Include != null && category.Include.Length > 0)
+                            if (!itemFoundToExclude && category.Include != null && category.Include.Length > 0)
                             {
                                 List<string> includeItems = category.Include.ToList();
                                 if (includeItems != null && includeItems.Any())
@@ -1093,13 +1093,13 @@ namespace Torritix.Services.SupportAssist.AutoUpgradeHelper
                             validate = includeChecker;
                         }
 
-                        if (!itemFoundToInclude & validate)
+                        if (!itemFoundToExclude & validate)
                         {
                             break;
                         }
                     }
 
-                    higherVersionAvailable = (!itemFoundToInclude) & (validate);
+                    higherVersionAvailable = (!itemFoundToExclude) & (validate);
                 }
                 else
                 {
@@ -1111,8 +1111,8 @@ namespace Torritix.Services.SupportAssist.AutoUpgradeHelper
 
                 if (higherVersionAvailable)
                 {
-                    consumerProductFromCatalogFile = torritixSoftwareBundleProductCategory;
-                    logger.Info(string.Format("{0} has include & exclude rule, validated and Product ID to take this update is {1}", torritixSoftwareBundleProductCategory.DisplayName, torritixSoftwareBundleProductCategory.ID));
+                    consumerProductFromCatalogFile = torritixSoftwareBundleProduct;
+                    logger.Info(string.Format("{0} has include & exclude rule, validated and Product ID to take this update is {1}", torritixSoftwareBundleProduct.DisplayName, torritixSoftwareBundleProduct.ID));
                     break;
                 }
             }
@@ -1458,7 +1458,7 @@ namespace Torritix.Services.SupportAssist.AutoUpgradeHelper
                     long latestVersion = Convert.ToInt64(hashDBProduct.Version);
                     logger.Info(string.Format("Latest Product agent version as per catalog is: {1} for {0}", hashDBProduct.DisplayName, latestVersion));
 
-                    bool isIncluded = false;
+                    bool isExcluded = false;
                     bool validate = true;
                     logger.Info(string.Format("Validating product : {0}",hashDBProduct.DisplayName));
 
@@ -1474,15 +1474,15 @@ namespace Torritix.Services.SupportAssist.AutoUpgradeHelper
                             break;
                         }
                         // Same AND-group and OR-across-groups rule as the agent checks, but every
-                        // condition here is answered by WMI only. Here isIncluded is set when an
+                        // condition here is answered by WMI only. Here isExcluded is set when an
                         // exclude pattern matches.
                         foreach (HashDBProductCategoriesCategory[] categories in hashDBProduct.DependsOn.ToList())
                         {
-                            isIncluded = false;
+                            isExcluded = false;
                             validate = true;
                             foreach (HashDBProductCategoriesCategory category in categories.ToList())
                             {
-                                if (isIncluded || !validate)
+                                if (isExcluded || !validate)
                                 {
                                     latestBaseHashDBProduct = null;
                                     break;
@@ -1527,7 +1527,7 @@ namespace Torritix.Services.SupportAssist.AutoUpgradeHelper
                                                 Regex regexToMatch = new Regex(item.ToLower());
                                                 if (regexToMatch.IsMatch(propertyValue.ToLower()))
                                                 {
-                                                    isIncluded = true;
+                                                    isExcluded = true;
                                                     break;
                                                 }
                                             }
@@ -1538,7 +1538,7 @@ namespace Torritix.Services.SupportAssist.AutoUpgradeHelper
                                 // Every condition needs at least one matching include pattern,
                                 // otherwise the group fails.
                                 bool includeChecker = false;
-                                if (!isIncluded && category.Include != null && category.Include.Length > 0)
+                                if (!isExcluded && category.Include != null && category.Include.Length > 0)
                                 {
                                     List<string> includeItems = category.Include.ToList();
                                     if (includeItems != null && includeItems.Any())
@@ -1561,13 +1561,13 @@ namespace Torritix.Services.SupportAssist.AutoUpgradeHelper
                                 validate = includeChecker;
                             }
                          
-                            if (!isIncluded & validate)
+                            if (!isExcluded & validate)
                             {
                                 break;
                             }
                         }
 
-                        higherVersionAvailable = ((!isIncluded) & validate);
+                        higherVersionAvailable = ((!isExcluded) & validate);
                     }
                     else
                     {
@@ -1647,7 +1647,7 @@ namespace Torritix.Services.SupportAssist.AutoUpgradeHelper
                     long latestVersion = Convert.ToInt64(hashDBProduct.Version);
                     logger.Info(string.Format("Latest Product agent version as per catalog is: {1} for {0}", hashDBProduct.DisplayName, latestVersion));
 
-                    bool isIncluded = false;
+                    bool isExcluded = false;
                     bool validate = true;
                     logger.Info(string.Format("Validating product : {0}",hashDBProduct.DisplayName));
 
@@ -1664,11 +1664,11 @@ namespace Torritix.Services.SupportAssist.AutoUpgradeHelper
                         }
                         foreach (HashDBProductCategoriesCategory1[] categories in hashDBProduct.DependsOn.ToList())
                         {
-                            isIncluded = false;
+                            isExcluded = false;
                             validate = true;
                             foreach (HashDBProductCategoriesCategory1 category in categories.ToList())
                             {
-                                if (isIncluded || !validate)
+                                if (isExcluded || !validate)
                                 {
                                     latestUpdateHashDBProduct = null;
                                     break;
@@ -1710,7 +1710,7 @@ namespace Torritix.Services.SupportAssist.AutoUpgradeHelper
                                                 Regex regexToMatch = new Regex(item.ToLower());
                                                 if (regexToMatch.IsMatch(propertyValue.ToLower()))
                                                 {
-                                                    isIncluded = true;
+                                                    isExcluded = true;
                                                     break;
                                                 }
                                             }
@@ -1719,7 +1719,7 @@ namespace Torritix.Services.SupportAssist.AutoUpgradeHelper
                                 }
 
                                 bool includeChecker = false;
-                                if (!isIncluded && category.Include != null && category.Include.Length > 0)
+                                if (!isExcluded && category.Include != null && category.Include.Length > 0)
                                 {
                                     List<string> includeItems = category.Include.ToList();
                                     if (includeItems != null)
@@ -1745,13 +1745,13 @@ namespace Torritix.Services.SupportAssist.AutoUpgradeHelper
                                 validate = includeChecker;
                             }
                          
-                            if (!isIncluded & validate)
+                            if (!isExcluded & validate)
                             {
                                 break;
                             }
                         }
 
-                        higherVersionAvailable = ((!isIncluded) & validate);
+                        higherVersionAvailable = ((!isExcluded) & validate);
                     }
                     else
                     {
@@ -1806,7 +1806,7 @@ namespace Torritix.Services.SupportAssist.AutoUpgradeHelper
         {
             bool IsAgentHashDbPackageDownloadStarted = false;
             string DownloadedHashDbFileName = string.Empty;
-            string HashDbDownloadPath = string.Empty;
+            string CatalogHashDbFileHash = string.Empty;
             try
             {
                 string packagepath = string.Empty;
@@ -1824,9 +1824,9 @@ namespace Torritix.Services.SupportAssist.AutoUpgradeHelper
                     dbDetails.Version = latestBaseHashDBProduct.Version;
                     dbDetails.Path = downloadFolderPath;
                     dbDetails.DbType = EHashEbType.BaseHashDb;
-                    // Despite its name, HashDbDownloadPath holds the expected file hash from the
-                    // catalog. It is compared with the downloaded file below.
-                    HashDbDownloadPath = latestBaseHashDBProduct.DownloadFilehash;
+                    // The expected file hash from the catalog. It is compared with the downloaded
+                    // file below.
+                    CatalogHashDbFileHash = latestBaseHashDBProduct.DownloadFilehash;
 
                     logger.Info("Reading the download path from catalog file for HashDb package.");
                     string packageName = latestBaseHashDBProduct.DownloadPathURL;
@@ -1845,7 +1845,7 @@ namespace Torritix.Services.SupportAssist.AutoUpgradeHelper
                     dbDetails.Version = latestUpdateHashDBProduct.Version;
                     string packageName = latestUpdateHashDBProduct.DownloadPathURL;
                     DownloadedHashDbFileName = Path.GetFileName(packageName);
-                    HashDbDownloadPath = latestUpdateHashDBProduct.DownloadFilehash;
+                    CatalogHashDbFileHash = latestUpdateHashDBProduct.DownloadFilehash;
                     dbDetails.DbType = EHashEbType.UpdateHashDb;
                     if (!string.IsNullOrEmpty(packageName))
                     {
@@ -1920,15 +1920,15 @@ namespace Torritix.Services.SupportAssist.AutoUpgradeHelper
                 string hashvaluefordownloadedpackage = HashUtility.GetHashFromFile(hashdbDownloadPath);
                 if (isBaseHashDbDownload)
                 {
-                    logger.Info("Hash of downloaded Basehashdb package is " + hashvaluefordownloadedpackage + " and hash from catalog is " + HashDbDownloadPath);
+                    logger.Info("Hash of downloaded Basehashdb package is " + hashvaluefordownloadedpackage + " and hash from catalog is " + CatalogHashDbFileHash);
                 }
                 else
                 {
-                    logger.Info("Hash of downloaded updatehashdb package is " + hashvaluefordownloadedpackage + " and hash from catalog is " + HashDbDownloadPath);
+                    logger.Info("Hash of downloaded updatehashdb package is " + hashvaluefordownloadedpackage + " and hash from catalog is " + CatalogHashDbFileHash);
                 }
 
                 // Hashes are compared ignoring case, so upper- and lower-case hex digests match.
-                if (String.Compare(hashvaluefordownloadedpackage, HashDbDownloadPath, StringComparison.OrdinalIgnoreCase) != 0)
+                if (String.Compare(hashvaluefordownloadedpackage, CatalogHashDbFileHash, StringComparison.OrdinalIgnoreCase) != 0)
                 {
                     if (isBaseHashDbDownload)
                     {
@@ -1966,7 +1966,7 @@ namespace Torritix.Services.SupportAssist.AutoUpgradeHelper
         /// </summary>
         /// <param name="torritixSoftwareBundleProduct2">for download URL and install param.</param>
         /// <returns>Return 0 when the process was started, -1 on failure</returns>
-        private int StartProcessForSupportAssistAgent(TorritixSoftwareBundleProduct2 torritixSoftwareBundleProduct2, TorritixSoftwareBundleProduct4 torritixSoftwareBundleProductVersion)
+        private int StartProcessForSupportAssistAgent(TorritixSoftwareBundleProduct2 torritixSoftwareBundleProduct2, TorritixSoftwareBundleProduct4 torritixSoftwareBundleProduct4)
         {
             try
             {
@@ -2027,22 +2027,22 @@ namespace Torritix.Services.SupportAssist.AutoUpgradeHelper
                     exeProcess.StartInfo.Verb = SupportAssistConstants.RunAsVerb;
                     exeProcess.StartInfo.CreateNoWindow = true;
                     exeProcess.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
-                    var outvalue = exeProcess.Start();
+                    exeProcess.Start();
                 }
-                else if (torritixSoftwareBundleProductVersion != null)
+                else if (torritixSoftwareBundleProduct4 != null)
                 {
-                    if (string.IsNullOrEmpty(torritixSoftwareBundleProductVersion.Command))
+                    if (string.IsNullOrEmpty(torritixSoftwareBundleProduct4.Command))
                     {
                         exeProcess.StartInfo.FileName = this.DownloadApplicationPath;
                         string parameter = string.Empty;
-                        if (!string.IsNullOrEmpty(torritixSoftwareBundleProductVersion.InstallParams))
+                        if (!string.IsNullOrEmpty(torritixSoftwareBundleProduct4.InstallParams))
                         {
-                            parameter = " " + torritixSoftwareBundleProductVersion.InstallParams;
+                            parameter = " " + torritixSoftwareBundleProduct4.InstallParams;
                         }
 
-                        if (!string.IsNullOrEmpty(torritixSoftwareBundleProductVersion.InstallParams2))
+                        if (!string.IsNullOrEmpty(torritixSoftwareBundleProduct4.InstallParams2))
                         {
-                            parameter = parameter + " " + torritixSoftwareBundleProductVersion.InstallParams2;
+                            parameter = parameter + " " + torritixSoftwareBundleProduct4.InstallParams2;
                         }
 
                         if (!string.IsNullOrWhiteSpace(parameter))
@@ -2052,17 +2052,17 @@ namespace Torritix.Services.SupportAssist.AutoUpgradeHelper
                     }
                     else
                     {
-                        exeProcess.StartInfo.FileName = torritixSoftwareBundleProductVersion.Command;
+                        exeProcess.StartInfo.FileName = torritixSoftwareBundleProduct4.Command;
                         string parameter1 = string.Empty;
                         string parameter2 = string.Empty;
-                        if (!string.IsNullOrEmpty(torritixSoftwareBundleProductVersion.InstallParams))
+                        if (!string.IsNullOrEmpty(torritixSoftwareBundleProduct4.InstallParams))
                         {
-                            parameter1 = " " + torritixSoftwareBundleProductVersion.InstallParams;
+                            parameter1 = " " + torritixSoftwareBundleProduct4.InstallParams;
                         }
 
-                        if (!string.IsNullOrEmpty(torritixSoftwareBundleProductVersion.InstallParams2))
+                        if (!string.IsNullOrEmpty(torritixSoftwareBundleProduct4.InstallParams2))
                         {
-                            parameter2 = " " + torritixSoftwareBundleProductVersion.InstallParams2;
+                            parameter2 = " " + torritixSoftwareBundleProduct4.InstallParams2;
                         }
                         exeProcess.StartInfo.Arguments = parameter1 + " \"" + this.DownloadApplicationPath + "\" " + parameter2;
                     }
