@@ -140,12 +140,12 @@ namespace Torritix.Services.SupportAssist.SupportAssistCore
                 // The file is opened before the using block. If the constructor of the serializer
                 // or the deserialization throws, the reader is still disposed. If File.OpenRead
                 // itself throws, nothing is opened.
-                StreamReader StreamReader = new StreamReader(File.OpenRead(CatalogFile));
+                StreamReader streamReader = new StreamReader(File.OpenRead(CatalogFile));
 
-                using (StreamReader)
+                using (streamReader)
                 {
                     XmlSerializer xmlSerializer = new XmlSerializer(typeof(TorritixSoftware));
-                    TorritixSoftware torritixSoftware = (TorritixSoftware)xmlSerializer.Deserialize(StreamReader);
+                    TorritixSoftware torritixSoftware = (TorritixSoftware)xmlSerializer.Deserialize(streamReader);
                     Logger.Info(string.Format(Resources.LoadedCatalogFile, CatalogFile));
                     // The bundle is cached in a field, but every public method reloads the file.
                     // The field only holds the result of the most recent load, so sharing one
